@@ -1,0 +1,47 @@
+using Rhino;
+using Rhino.Commands;
+using ConnectionsUI.ConnectionsSDK;
+
+namespace ConnectionsUI.Commands
+{
+    // <summary>
+    /// PerpendicularConnectionCmd command
+    /// </summary>
+    public class PerpendicularConnectionCmd : Command
+    {
+      public PerpendicularConnectionCmd()
+      {
+        Instance = this;
+      }
+
+      ///<summary>The only instance of the PerpendicularConnectionCmd command.</summary>
+      public static PerpendicularConnectionCmd Instance { get; private set; }
+
+      public override string EnglishName => "PerpendicularConnection";
+
+      protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+      {
+        if (!Utils.GetPolyline("Select first line", out Rhino.DocObjects.ObjRef idOneObj, out Rhino.Geometry.Polyline idOne))
+        {
+          return Result.Cancel;
+        }
+        doc.Objects.UnselectAll();
+        if (!Utils.GetPolyline("Select second line", out Rhino.DocObjects.ObjRef idTwoObj, out Rhino.Geometry.Polyline idTwo))
+        {
+          return Result.Cancel;
+        }
+        if (idOneObj == idTwoObj)
+        {
+          RhinoApp.WriteLine("Selections must be different");
+          return Result.Cancel;
+        }
+        
+        PerpendicularConnection c = new PerpendicularConnection();
+        c.IdentifierOne = Utils.ConnectionIdentifierFromObjRef(idOneObj);
+        c.IdentifierTwo = Utils.ConnectionIdentifierFromObjRef(idTwoObj);
+        Connections cc = new Connections(doc) { c };
+        cc.Solve();
+        return Result.Success;
+      }
+    }
+}

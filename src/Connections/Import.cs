@@ -1,0 +1,7 @@
+namespace ConnectionNativeMethods
+{
+  public class Import
+  {
+    public const string lib = "Connections.rhp";
+  }
+}
