@@ -24,6 +24,7 @@ namespace ConnectionsUI.Commands
 
       protected override Result RunCommand(RhinoDoc doc, RunMode mode)
       {
+        Rhino.UI.Panels.OpenPanel(typeof(ConnectionsPanel).GUID);
         return Result.Success;
       }
     }

@@ -58,7 +58,7 @@ Connections* Connections::FromDoc(unsigned int doc, bool create)
   return connections;
 }
 
-bool Touches(const ON_3dPoint& a, const ON_3dPoint& b) { return a.DistanceTo(b) <= ON_ZERO_TOLERANCE; }
+bool Touches(const ON_3dPoint& a, const ON_3dPoint& b) { return a.DistanceTo(b) <= ConnectionTolerance; }
 
 bool OrientAwayFromMeeting(ON_Line& lineOne, ON_Line& lineTwo)
 {

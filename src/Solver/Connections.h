@@ -47,4 +47,6 @@ bool GetArc(const ON_Line& lineOne, const ON_Line& lineTwo, ON_Arc& arc);
 bool ValidTangentArc(const ON_Line& lineOne, const ON_Line& lineTwo, const ON_Arc& arc);
 bool OrientAwayFromMeeting(ON_Line& lineOne, ON_Line& lineTwo);
 bool LineFromIdentifier(unsigned int doc, const ConnectionObjectIdentifier& identifier, ON_Line& line);
+// Points closer than the model's absolute tolerance touch.
+const double ConnectionTolerance = 0.001;
 bool Touches(const ON_3dPoint& a, const ON_3dPoint& b);

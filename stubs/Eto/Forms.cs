@@ -107,7 +107,7 @@ namespace Eto.Forms
           if (control == null)
             continue;
           control.Margin = new WF.Padding(Spacing.Width / 2, Spacing.Height / 2, Spacing.Width / 2, Spacing.Height / 2);
-          control.Dock = WF.DockStyle.Fill;
+          control.Dock = control is WF.Button ? WF.DockStyle.None : WF.DockStyle.Fill;
           Table.Controls.Add(control, j, i);
         }
       }
@@ -341,7 +341,12 @@ namespace Eto.Forms
     public WF.ContextMenuStrip ControlObject { get; } = new WF.ContextMenuStrip();
     public ContextMenu() { Items = new MenuItemCollection { Menu = this }; }
     public MenuItemCollection Items { get; }
-    public void Show() => ControlObject.Show(WF.Cursor.Position);
+    internal static ContextMenu LastShown; // for the tests, which pick from the menu shown
+    public void Show()
+    {
+      LastShown = this;
+      ControlObject.Show(WF.Cursor.Position);
+    }
 
     public class MenuItemCollection
     {

@@ -39,7 +39,7 @@ namespace ConnectionsUI
         {
             if (connection is OnLineConnection onLineConnection)
             {
-                objectNameLabel.Text = Utils.GetObjectName(onLineConnection.Id, onLineConnection.DocSerialNumber);
+                objectNameLabel.Text = Utils.GetObjectName(onLineConnection.Identifier.ObjectId, onLineConnection.DocSerialNumber);
             }
             else
             {
