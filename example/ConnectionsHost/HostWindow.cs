@@ -47,8 +47,15 @@ namespace ConnectionsHost
       view.Paint += (s, e) => Paint(e.Graphics);
       view.Resize += (s, e) => view.Invalidate();
       doc.Views.Redrawn += (s, e) => view.Invalidate();
-      RhinoApp.CommandHistoryLine += line => history.AppendText(line + Environment.NewLine);
+      Action<string> write = line => history.AppendText(line + Environment.NewLine);
+      RhinoApp.CommandHistoryLine += write;
       RhinoApp.CommandLinePrompt = Ask;
+      Form.FormClosed += (s, e) =>
+      {
+        RhinoApp.CommandHistoryLine -= write;
+        RhinoApp.CommandLinePrompt = null;
+        RhinoEtoApp.MainWindow = null;
+      };
       commandLine.KeyDown += CommandLine_KeyDown;
     }
 

@@ -64,7 +64,7 @@ namespace ConnectionsUI.Tests
     }
 
     // Clicks the named button of the first open window with that title, once it shows.
-    public static void ClickWhenShown(string title, string button)
+    public static void ClickWhenShown(string title, string button, Action<System.Windows.Forms.Form> check = null)
     {
       var timer = new System.Windows.Forms.Timer { Interval = 50 };
       timer.Tick += (s, e) =>
@@ -74,6 +74,7 @@ namespace ConnectionsUI.Tests
         if (target == null)
           return;
         timer.Stop();
+        check?.Invoke(form);
         target.PerformClick();
       };
       timer.Start();
