@@ -46,6 +46,23 @@ namespace KangarooSolver.Goals
     }
   }
 
+  // A goal on two lines: particles A.From, A.To, B.From, B.To.
+  public abstract class LinePairGoal : GoalObject
+  {
+    protected LinePairGoal(Line lineA, Line lineB, double[] weighting)
+    {
+      PPos = new[] { lineA.From, lineA.To, lineB.From, lineB.To };
+      Move = new Vector3d[4];
+      Weighting = weighting;
+    }
+
+    public void GetLines(List<Particle> p, out Line lineA, out Line lineB)
+    {
+      lineA = new Line(p[PIndex[0]].Position, p[PIndex[1]].Position);
+      lineB = new Line(p[PIndex[2]].Position, p[PIndex[3]].Position);
+    }
+  }
+
   public class Spring : GoalObject
   {
     readonly double restLength;
@@ -81,17 +98,15 @@ namespace KangarooSolver.Goals
   }
 
   // The angle from line A to line B, counter-clockwise about the plane's normal; each line turns about its start.
-  public class SignedAngle : GoalObject
+  public class SignedAngle : LinePairGoal
   {
     readonly double angle;
     readonly Vector3d normal;
     public SignedAngle(Line lineA, Line lineB, double angle, Plane plane, double strength)
+      : base(lineA, lineB, new[] { 0, strength, 0, strength })
     {
       this.angle = angle;
       normal = plane.ZAxis;
-      PPos = new[] { lineA.From, lineA.To, lineB.From, lineB.To };
-      Move = new Vector3d[4];
-      Weighting = new[] { 0, strength, 0, strength };
     }
 
     public override void Calculate(List<Particle> p)
@@ -104,24 +119,16 @@ namespace KangarooSolver.Goals
       Move[1] = x[0] + Moves.Rotate(a, normal, -0.5 * delta) - x[1];
       Move[3] = x[2] + Moves.Rotate(b, normal, 0.5 * delta) - x[3];
     }
-
-    public void GetLines(List<Particle> p, out Line lineA, out Line lineB)
-    {
-      lineA = new Line(p[PIndex[0]].Position, p[PIndex[1]].Position);
-      lineB = new Line(p[PIndex[2]].Position, p[PIndex[3]].Position);
-    }
   }
 
   // The unsigned angle between two lines; each line turns about its start.
-  public class Angle2 : GoalObject
+  public class Angle2 : LinePairGoal
   {
     readonly double angle;
     public Angle2(Line lineA, Line lineB, double angle, double strength)
+      : base(lineA, lineB, new[] { 0, strength, 0, strength })
     {
       this.angle = angle;
-      PPos = new[] { lineA.From, lineA.To, lineB.From, lineB.To };
-      Move = new Vector3d[4];
-      Weighting = new[] { 0, strength, 0, strength };
     }
 
     public override void Calculate(List<Particle> p)
@@ -132,22 +139,11 @@ namespace KangarooSolver.Goals
       Move[1] = x[0] + Moves.Rotate(a, axis, -0.5 * delta) - x[1];
       Move[3] = x[2] + Moves.Rotate(b, axis, 0.5 * delta) - x[3];
     }
-
-    public void GetLines(List<Particle> p, out Line lineA, out Line lineB)
-    {
-      lineA = new Line(p[PIndex[0]].Position, p[PIndex[1]].Position);
-      lineB = new Line(p[PIndex[2]].Position, p[PIndex[3]].Position);
-    }
   }
 
-  public class EqualLength : GoalObject
+  public class EqualLength : LinePairGoal
   {
-    public EqualLength(Line lineA, Line lineB, double strength)
-    {
-      PPos = new[] { lineA.From, lineA.To, lineB.From, lineB.To };
-      Move = new Vector3d[4];
-      Weighting = new[] { strength, strength, strength, strength };
-    }
+    public EqualLength(Line lineA, Line lineB, double strength) : base(lineA, lineB, new[] { strength, strength, strength, strength }) { }
 
     public override void Calculate(List<Particle> p)
     {
@@ -159,8 +155,7 @@ namespace KangarooSolver.Goals
 
     public bool GetLinesOut(List<Particle> p, out Line lineA, out Line lineB)
     {
-      lineA = new Line(p[PIndex[0]].Position, p[PIndex[1]].Position);
-      lineB = new Line(p[PIndex[2]].Position, p[PIndex[3]].Position);
+      GetLines(p, out lineA, out lineB);
       return true;
     }
   }
@@ -217,15 +212,12 @@ namespace KangarooSolver.Goals
   }
 
   // |B| = ratio · |A|.
-  public class LengthRatio : GoalObject
+  public class LengthRatio : LinePairGoal
   {
     readonly double ratio;
-    public LengthRatio(Line lineA, Line lineB, double ratio, double strength)
+    public LengthRatio(Line lineA, Line lineB, double ratio, double strength) : base(lineA, lineB, new[] { strength, strength, strength, strength })
     {
       this.ratio = ratio;
-      PPos = new[] { lineA.From, lineA.To, lineB.From, lineB.To };
-      Move = new Vector3d[4];
-      Weighting = new[] { strength, strength, strength, strength };
     }
 
     public override void Calculate(List<Particle> p)
