@@ -17,8 +17,6 @@ public:
   std::vector<Goal> m_goals;
   std::vector<std::pair<ON_UUID, ON_UUID>> m_locators; // polyline object, goal
 
-  bool Call(const char16_t* name, ON_NamedParameters& params) { return RhRunNamedCallback(name, params); }
-
   ON_NamedParameters GoalParameters(const ON_UUID& goal)
   {
     ON_NamedParameters params;
@@ -29,10 +27,10 @@ public:
 
   bool AddGoal(const char16_t* create, ON_NamedParameters& params, ON_UUID& goal)
   {
-    if (!Call(create, params) || !params.GetValue(u"goalId", ON_NamedParameters::guid, goal))
+    if (!RhRunNamedCallback(create, params) || !params.GetValue(u"goalId", ON_NamedParameters::guid, goal))
       return false;
     ON_NamedParameters add = GoalParameters(goal);
-    return Call(u"Kangaroo.AddGoalToPhysicalSystem", add);
+    return RhRunNamedCallback(u"Kangaroo.AddGoalToPhysicalSystem", add);
   }
 
   void AddPolylineLocator(const ConnectionObjectIdentifier& identifier)
@@ -89,10 +87,8 @@ static bool TwoLines(PhysicalSystem& system, Connection* c, ON_NamedParameters& 
 static void Orient(const ON_Line* original, ON_Line* lines, Goal& goal, int count)
 {
   for (int i = 0; i < count; i++)
-    goal.flipped[i] = !Touches(original[i].from, lines[i].from) || !Touches(original[i].to, lines[i].to);
+    goal.flipped[i] = !Touches(original[i].from, lines[i].from);
 }
-
-
 
 bool PhysicalSystem::AddConnection(Connection* c)
 {
@@ -215,34 +211,34 @@ void PhysicalSystem::WriteBack(const Goal& goal)
   switch (c->m_type)
   {
   case ConnectionType::Length:
-    if (Call(u"Kangaroo.GetLengthGoalLine", params) && params.GetValue(u"lineOut", ON_NamedParameters::line, line))
+    if (RhRunNamedCallback(u"Kangaroo.GetLengthGoalLine", params) && params.GetValue(u"lineOut", ON_NamedParameters::line, line))
       WriteLine(c->m_identifiers[0], line, false);
     return;
   case ConnectionType::OnLine:
-    if (Call(u"Kangaroo.GetOnLineGoalOutput", params) && params.GetValue(u"line", ON_NamedParameters::line, line))
+    if (RhRunNamedCallback(u"Kangaroo.GetOnLineGoalOutput", params) && params.GetValue(u"line", ON_NamedParameters::line, line))
       WriteLine(c->m_identifiers[0], line, false);
     return;
   case ConnectionType::Anchor:
   {
     ON_3dPoint point;
-    if (Call(u"Kangaroo.AnchorGoalGetPoint", params) && params.GetValue(u"pointOut", ON_NamedParameters::point, point))
+    if (RhRunNamedCallback(u"Kangaroo.AnchorGoalGetPoint", params) && params.GetValue(u"pointOut", ON_NamedParameters::point, point))
     {
       ON_Geometry result(ON_Geometry::point, { point.x, point.y, point.z });
       RhReplaceObjectGeometry(m_doc, c->m_identifiers[0].m_object_id, result);
     }
     return;
   }
-  case ConnectionType::Angle: Call(u"Kangaroo.GetAngleGoalLines", params); names[0] = outNames[0]; names[1] = outNames[1]; break;
-  case ConnectionType::EqualLength: Call(u"Kangaroo.GetEqualLengthGoalLines", params); names[0] = outNames[0]; names[1] = outNames[1]; break;
-  case ConnectionType::EqualAngle: Call(u"Kangaroo.GetEqualAngleGoalLines", params); count = 4; break;
-  case ConnectionType::Collinear: Call(u"Kangaroo.GetCollinearGoalOutput", params); break;
-  case ConnectionType::LengthRatio: Call(u"Kangaroo.GetLengthRatioGoalOutput", params); break;
-  case ConnectionType::Parallel: Call(u"Kangaroo.GetParallelGoalOutput", params); break;
-  case ConnectionType::Perpendicular: Call(u"Kangaroo.GetUnsignedAngleGoalOutput", params); break;
+  case ConnectionType::Angle: RhRunNamedCallback(u"Kangaroo.GetAngleGoalLines", params); names[0] = outNames[0]; names[1] = outNames[1]; break;
+  case ConnectionType::EqualLength: RhRunNamedCallback(u"Kangaroo.GetEqualLengthGoalLines", params); names[0] = outNames[0]; names[1] = outNames[1]; break;
+  case ConnectionType::EqualAngle: RhRunNamedCallback(u"Kangaroo.GetEqualAngleGoalLines", params); count = 4; break;
+  case ConnectionType::Collinear: RhRunNamedCallback(u"Kangaroo.GetCollinearGoalOutput", params); break;
+  case ConnectionType::LengthRatio: RhRunNamedCallback(u"Kangaroo.GetLengthRatioGoalOutput", params); break;
+  case ConnectionType::Parallel: RhRunNamedCallback(u"Kangaroo.GetParallelGoalOutput", params); break;
+  case ConnectionType::Perpendicular: RhRunNamedCallback(u"Kangaroo.GetUnsignedAngleGoalOutput", params); break;
   case ConnectionType::TangentArc:
   {
     ON_Arc arc;
-    if (Call(u"Kangaroo.GetTangentArcGoalOutput", params) && params.GetValue(u"arc", ON_NamedParameters::arc, arc))
+    if (RhRunNamedCallback(u"Kangaroo.GetTangentArcGoalOutput", params) && params.GetValue(u"arc", ON_NamedParameters::arc, arc))
     {
       ON_Geometry* result = ON_Geometry::FromArc(arc);
       RhReplaceObjectGeometry(m_doc, c->m_identifiers[2].m_object_id, *result);

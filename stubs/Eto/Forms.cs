@@ -308,7 +308,6 @@ namespace Eto.Forms
   public class Form : Window
   {
     public Form() : base(new WF.Form()) { }
-    public void Show() => Form.Show();
   }
 
   public class Dialog : Window

@@ -33,7 +33,8 @@ namespace Rhino
     public static bool RunScript(uint documentSerialNumber, string script, bool echo)
     {
       var doc = RhinoDoc.FromRuntimeSerialNumber(documentSerialNumber);
-      var name = script.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault()?.TrimStart('_', '!');
+      var scriptWords = script.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+      var name = scriptWords.FirstOrDefault()?.TrimStart('_', '!');
       if (doc == null || name == null || !Command.Commands.TryGetValue(name, out var command))
       {
         WriteLine($"Unknown command: {name}");
@@ -42,7 +43,7 @@ namespace Rhino
       if (echo)
         WriteLine(script);
       words.Clear();
-      foreach (var word in script.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Skip(1))
+      foreach (var word in scriptWords.Skip(1))
         words.Enqueue(word);
       CommandDoc = doc;
       var result = command.Run(doc);

@@ -119,7 +119,6 @@ namespace Rhino.Geometry
     public Interval AngleDomain;
 
     public static Arc Unset => new Arc { Radius = -1 };
-    public bool IsValid => Radius > 0 && AngleDomain.Length > 0;
     public double Angle => AngleDomain.Length;
     public double AngleDegrees => RhinoMath.ToDegrees(Angle);
     public Point3d Center => Plane.Origin;

@@ -96,10 +96,10 @@ namespace Rhino.Runtime
   }
 
   // Named values in RhinoCore's parameter list.
-  public class NamedParametersEventArgs : EventArgs, IDisposable
+  public class NamedParametersEventArgs : EventArgs
   {
     enum Kind { Guid = 1, Guids = 2, UInt = 3, Double = 4, String = 5, Point = 6, Line = 7, Arc = 8, Geometry = 9 }
-    IntPtr ptr;
+    readonly IntPtr ptr;
     readonly bool owned;
 
     public NamedParametersEventArgs()
@@ -110,11 +110,10 @@ namespace Rhino.Runtime
 
     internal NamedParametersEventArgs(IntPtr parameters) { ptr = parameters; }
 
-    public void Dispose()
+    ~NamedParametersEventArgs()
     {
-      if (owned && ptr != IntPtr.Zero)
+      if (owned)
         RhinoCore.ON_NamedParameters_Delete(ptr);
-      ptr = IntPtr.Zero;
     }
 
     unsafe void SetArray<T>(string name, Kind kind, T[] values) where T : unmanaged

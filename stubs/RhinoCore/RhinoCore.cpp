@@ -29,13 +29,6 @@ ON_Geometry* ON_Geometry::FromArc(const ON_Arc& a)
   return new ON_Geometry(arc_curve, d);
 }
 
-ON_Geometry* ON_Geometry::FromPolyline(const std::vector<ON_3dPoint>& pts)
-{
-  std::vector<double> d(pts.size() * 3);
-  memcpy(d.data(), pts.data(), d.size() * sizeof(double));
-  return new ON_Geometry(polyline_curve, d);
-}
-
 bool ON_Geometry::GetPoint(ON_3dPoint& p) const
 {
   if (m_type != point || m_data.size() != 3)

@@ -21,7 +21,6 @@
 struct ON_UUID { unsigned int Data1; unsigned short Data2, Data3; unsigned char Data4[8]; };
 inline bool operator==(const ON_UUID& a, const ON_UUID& b) { return memcmp(&a, &b, sizeof(a)) == 0; }
 inline bool operator!=(const ON_UUID& a, const ON_UUID& b) { return !(a == b); }
-inline bool operator<(const ON_UUID& a, const ON_UUID& b) { return memcmp(&a, &b, sizeof(a)) < 0; }
 ON_UUID ON_CreateUuid();
 extern const ON_UUID ON_nil_uuid;
 
@@ -87,7 +86,6 @@ public:
   ON_Geometry(int type, std::vector<double> data) : m_type(type), m_data(std::move(data)) {}
   static ON_Geometry* FromLine(const ON_Line& l);
   static ON_Geometry* FromArc(const ON_Arc& a);
-  static ON_Geometry* FromPolyline(const std::vector<ON_3dPoint>& pts);
   bool GetPoint(ON_3dPoint& p) const;
   bool GetArc(ON_Arc& a) const;
   bool GetPolyline(std::vector<ON_3dPoint>& pts) const; // polyline curve or line curve
