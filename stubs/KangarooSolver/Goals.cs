@@ -22,9 +22,7 @@ namespace KangarooSolver.Goals
       var axis = Vector3d.CrossProduct(a, b);
       if (axis.Unitize())
         return axis;
-      axis = Vector3d.CrossProduct(a, Math.Abs(a.Z) < 0.9 * a.Length ? Vector3d.ZAxis : new Vector3d(1, 0, 0));
-      axis.Unitize();
-      return axis;
+      return Math.Abs(a.Z) < 0.9 * a.Length ? Vector3d.ZAxis : new Vector3d(1, 0, 0); // parallel: about Z, in the plug-in's XY plane
     }
 
     // Moves that scale the segment p[i]-p[j] about its middle to length.

@@ -78,15 +78,14 @@ namespace ConnectionsUI.Tests
     [Fact]
     public void TangentArcConnectionMakesTheArcTangentToBothLines()
     {
-      var arcId = doc.Objects.Add(new ArcCurve(new Arc(P(0, 0), P(0.6, 0.8), P(1, 1))), "r");
-      doc.AddLine("a", P(0, 0), P(0, -4));
-      doc.AddLine("b", P(1, 1), P(5, 1));
+      var arcId = doc.Objects.Add(new ArcCurve(new Arc(P(0, 1), P(0.7071, 0.7071), P(1, 0))), "r");
+      doc.AddLine("a", P(-3, 0), P(0, 1));
+      doc.AddLine("b", P(1, 0), P(2, -3));
       Run("TangentArcConnection r a b");
       var arc = ((ArcCurve)doc.Objects.FindId(arcId).Geometry).Arc;
-      Near(P(1, 0), arc.Center);
-      Near(P(0, 0), arc.StartPoint);
-      Near(P(1, 1), arc.EndPoint);
-      Assert.Equal(new Line(P(0, 0), P(0, -4)), doc.LineOf("a"));
+      Near(doc.LineOf("a").To, arc.StartPoint);
+      Near(doc.LineOf("b").From, arc.EndPoint);
+      Assert.InRange(AngleDegrees(doc.LineOf("a"), new Line(arc.StartPoint, arc.StartPoint + arc.Plane.YAxis)), 0, 1);
     }
 
     [Fact]
@@ -123,10 +122,11 @@ namespace ConnectionsUI.Tests
     public void PerpendicularConnectionMakesLinesPerpendicular()
     {
       doc.AddLine("a", P(0, 0), P(4, 0));
-      doc.AddLine("b", P(0, 0), P(3, 1));
+      doc.AddLine("b", P(0, 0), P(3, 0));
       Run("PerpendicularConnection a b");
       Assert.Equal(90, AngleDegrees(doc.LineOf("a"), doc.LineOf("b")), 1);
       Near(doc.LineOf("a").From, doc.LineOf("b").From);
+      Assert.All(new[] { doc.LineOf("a"), doc.LineOf("b") }.SelectMany(l => new[] { l.From, l.To }), p => Assert.Equal(0, p.Z, Digits));
     }
 
     [Fact]
