@@ -330,7 +330,8 @@ namespace Eto.Forms
   public class ButtonMenuItem : MenuItem
   {
     readonly WF.ToolStripMenuItem item = new WF.ToolStripMenuItem();
-    public ButtonMenuItem(EventHandler<EventArgs> click) { item.Click += (s, e) => click(this, EventArgs.Empty); }
+    // The handler runs once the menu's click has returned, so a command it starts finds the menu closed.
+    public ButtonMenuItem(EventHandler<EventArgs> click) { item.Click += (s, e) => item.Owner.BeginInvoke((Action)(() => click(this, EventArgs.Empty))); }
     public string Text { get => item.Text; set => item.Text = value; }
     internal override WF.ToolStripItem Item => item;
   }

@@ -127,6 +127,8 @@ namespace ConnectionsUI.Tests
       Assert.Equal(11, menu.Items.Count);
       Type(window, "a", "a", "4");
       menu.Items.Cast<WF.ToolStripItem>().Single(i => i.Text == "Length").PerformClick();
+      for (var end = DateTime.Now.AddSeconds(10); doc.LineOf("a").Length < 3.999 && DateTime.Now < end;)
+        WF.Application.DoEvents();
       Assert.Equal(4, doc.LineOf("a").Length, 3);
       Assert.Equal("Length 1", Grid(panel).Rows[0].Cells[1].Value);
     });
