@@ -54,7 +54,7 @@ namespace ConnectionsUI.Tests
       var next = 0;
       timer.Tick += (s, e) =>
       {
-        if (prompt.Text == "Command:")
+        if (prompt.Text == "Command:" || Field<string>(window, "answer") != null)
           return;
         commandLine.Text = lines[next++];
         Press(commandLine, WF.Keys.Enter);

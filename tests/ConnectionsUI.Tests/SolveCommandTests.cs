@@ -76,7 +76,7 @@ namespace ConnectionsUI.Tests
     }
 
     [Fact]
-    public void TangentArcConnectionMakesTheArcTangentToBothLines()
+    public void TangentArcConnectionJoinsTheArcAndMakesItTangentToLineOne()
     {
       var arcId = doc.Objects.Add(new ArcCurve(new Arc(P(0, 1), P(0.7071, 0.7071), P(1, 0))), "r");
       doc.AddLine("a", P(-3, 0), P(0, 1));
