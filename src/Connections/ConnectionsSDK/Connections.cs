@@ -17,15 +17,19 @@ namespace ConnectionsUI.ConnectionsSDK
         {
             get
             {
-                var sw = new StringWrapper();
-                ConnectionNativeMethods.UnsafeNativeMethods.ConnectionName(CppPtr, sw.NonConstPointer);
+                using (var sw = new StringWrapper())
+                {
+                    ConnectionNativeMethods.UnsafeNativeMethods.ConnectionName(CppPtr, sw.NonConstPointer);
 
-                return sw.ToString();
+                    return sw.ToString();
+                }
             }
             set
             {
-                var sw = new StringWrapper(value);
-                ConnectionNativeMethods.UnsafeNativeMethods.ConnectionSetName(CppPtr, sw.NonConstPointer);
+                using (var sw = new StringWrapper(value))
+                {
+                    ConnectionNativeMethods.UnsafeNativeMethods.ConnectionSetName(CppPtr, sw.NonConstPointer);
+                }
             }
         }
 
@@ -54,10 +58,12 @@ namespace ConnectionsUI.ConnectionsSDK
         {
             get
             {
-                var sw = new StringWrapper();
-                ConnectionNativeMethods.UnsafeNativeMethods.ConnectionTypeName(CppPtr, sw.NonConstPointer);
+                using (var sw = new StringWrapper())
+                {
+                    ConnectionNativeMethods.UnsafeNativeMethods.ConnectionTypeName(CppPtr, sw.NonConstPointer);
 
-                return sw.ToString();
+                    return sw.ToString();
+                }
             }
         }
 
