@@ -32,7 +32,7 @@ namespace ConnectionsUI.KangarooWrapper
             // find angle between lines
             double angle = Vector3d.VectorAngle(V11, V12) / Math.PI;
 
-            Intersection.LineLine(L1, L2, out double a, out double b);
+            bool meet = Intersection.LineLine(L1, L2, out double a, out double b);
             var P5 = L1.PointAt(a);
 
             // get vectors that point from the start of the beams to the point of intersection
@@ -50,8 +50,9 @@ namespace ConnectionsUI.KangarooWrapper
             double length = 0.5 * (dist1 + dist2);
 
             // find components of vectors pointing from the end of a beam to the intersection
-            Vector3d move11 = Vec1 * 0.0125 * (1.0 - length / dist1);
-            Vector3d move12 = Vec2 * 0.0125 * (1.0 - length / dist2);
+            // parallel lines have no intersection to move towards
+            Vector3d move11 = meet ? V11 * 0.0125 * (dist1 - length) : Vector3d.Zero;
+            Vector3d move12 = meet ? V12 * 0.0125 * (length - dist2) : Vector3d.Zero;
 
             // get lines that express the normal to the tangent lines
             L1.Transform(Transform.Rotation(0.5 * Math.PI, P[1]));
@@ -61,7 +62,7 @@ namespace ConnectionsUI.KangarooWrapper
             V11 = L1.Direction;
             V12 = L2.Direction;
 
-            Intersection.LineLine(L1, L2, out a, out b);
+            meet = Intersection.LineLine(L1, L2, out a, out b);
             P5 = L1.PointAt(a);
 
             // get vector that points from the start point to the point of intersection
@@ -77,8 +78,8 @@ namespace ConnectionsUI.KangarooWrapper
             // find distance of the intersection from the intersection of the beams
             length = 0.5 * (dist1 + dist2);
 
-            Vector3d move21 = Vec1 * 0.0125 * (1.0 - length / dist1);
-            Vector3d move22 = Vec3 * 0.0125 * (1.0 - length / dist2);
+            Vector3d move21 = meet ? V11 * 0.0125 * (dist1 - length) : Vector3d.Zero;
+            Vector3d move22 = meet ? V12 * 0.0125 * (length - dist2) : Vector3d.Zero;
 
             Move[1] = angle * move11 + (1.0 - angle) * move21;
             Move[2] = angle * move12 + (1.0 - angle) * move22;

@@ -75,12 +75,14 @@ namespace ConnectionsUI.Tests
       Assert.Equal(AngleDegrees(doc.LineOf("a"), doc.LineOf("b")), AngleDegrees(doc.LineOf("c"), doc.LineOf("d")), 1);
     }
 
-    [Fact]
-    public void TangentArcConnectionJoinsTheArcAndMakesItTangentToLineOne()
+    [Theory]
+    [InlineData(2, -3)]
+    [InlineData(2, -1)] // line b points back through the end of line a
+    public void TangentArcConnectionJoinsTheArcAndMakesItTangentToLineOne(double x, double y)
     {
       var arcId = doc.Objects.Add(new ArcCurve(new Arc(P(0, 1), P(0.7071, 0.7071), P(1, 0))), "r");
       doc.AddLine("a", P(-3, 0), P(0, 1));
-      doc.AddLine("b", P(1, 0), P(2, -3));
+      doc.AddLine("b", P(1, 0), P(x, y));
       Run("TangentArcConnection r a b");
       var arc = ((ArcCurve)doc.Objects.FindId(arcId).Geometry).Arc;
       Near(doc.LineOf("a").To, arc.StartPoint);
