@@ -1,5 +1,5 @@
 // The native core of ConnectionsUI: the per-document connection store and the exports
-// that the managed half declares in Connections/UnsafeNativeMethods.cs.
+// that the managed half declares in src/ConnectionNativeMethods/UnsafeNativeMethods.cs.
 #include "Connections.h"
 
 struct ConnectionTypeInfo
