@@ -71,11 +71,10 @@ namespace ConnectionsUI.KangarooWrapper
                 physicalSystems.TryGetValue(physicalSystemId, out PhysicalSystemWrapper physicalSystem) &&
                 goalObjects.TryGetValue(goalId, out GoalObject goal))
             {
-                object output = physicalSystem.PhysicalSystem.GetOutput((IGoal)goal);
+                object output = physicalSystem.PhysicalSystem.GetOutput(goal);
 
-                if (output is Line)
+                if (output is Line line)
                 {
-                    var line = (Line)output;
                     args.Set("lineOut", line);
                 }
             }
@@ -227,9 +226,8 @@ namespace ConnectionsUI.KangarooWrapper
             {
                 object output = physicalSystem.PhysicalSystem.GetOutput(locator);
 
-                if (output is Line)
+                if (output is Line line)
                 {
-                    var line = (Line)output;
                     args.Set("lineOut", line);
                 }
             }
@@ -245,9 +243,8 @@ namespace ConnectionsUI.KangarooWrapper
             {
                 object output = physicalSystem.PhysicalSystem.GetOutput(locator);
 
-                if (output is Arc)
+                if (output is Arc arc)
                 {
-                    var arc = (Arc)output;
                     args.Set("arcOut", arc);
                 }
             }
@@ -366,9 +363,8 @@ namespace ConnectionsUI.KangarooWrapper
             {
                 object output = physicalSystem.PhysicalSystem.GetOutput(goal);
 
-                if (output is Arc)
+                if (output is Arc arc)
                 {
-                    var arc = (Arc)output;
                     Line lineOne = new Line(physicalSystem.PhysicalSystem.Particles[goal.PIndex[0]].Position, physicalSystem.PhysicalSystem.Particles[goal.PIndex[1]].Position);
                     Line lineTwo = new Line(physicalSystem.PhysicalSystem.Particles[goal.PIndex[2]].Position, physicalSystem.PhysicalSystem.Particles[goal.PIndex[3]].Position);
                     args.Set("lineOne", lineOne);
@@ -378,7 +374,7 @@ namespace ConnectionsUI.KangarooWrapper
             }
         }
 
-        public static void CreateCollinearGoal(object senter, NamedParametersEventArgs args)
+        public static void CreateCollinearGoal(object sender, NamedParametersEventArgs args)
         {
             if (args.TryGetLine("lineOne", out Line lineOne) &&
                 args.TryGetLine("lineTwo", out Line lineTwo))
