@@ -9,13 +9,13 @@ namespace ConnectionsUI
   class ConnectionsDisplayConduit : DisplayConduit
   {
     static readonly Color[] ContrastColors = new Color[] {
-      Color.FromArgb(BitConverter.ToInt32(BitConverter.GetBytes(0xFFFFB300), 0)), // "FFB300"
-      Color.FromArgb(BitConverter.ToInt32(BitConverter.GetBytes(0xFF803E75), 0)), // "803E75"
-      Color.FromArgb(BitConverter.ToInt32(BitConverter.GetBytes(0xFFFF6800), 0)), // "FF6800"
-      Color.FromArgb(BitConverter.ToInt32(BitConverter.GetBytes(0xFFA6BDD7), 0)), // "A6BDD7"
-      Color.FromArgb(BitConverter.ToInt32(BitConverter.GetBytes(0xFFC10020), 0)), // "C10020"
-      Color.FromArgb(BitConverter.ToInt32(BitConverter.GetBytes(0xFFCEA262), 0)), // "CEA262"
-      Color.FromArgb(BitConverter.ToInt32(BitConverter.GetBytes(0xFF817066), 0)), // "817066"
+      Color.FromArgb(unchecked((int)0xFFFFB300)), // "FFB300"
+      Color.FromArgb(unchecked((int)0xFF803E75)), // "803E75"
+      Color.FromArgb(unchecked((int)0xFFFF6800)), // "FF6800"
+      Color.FromArgb(unchecked((int)0xFFA6BDD7)), // "A6BDD7"
+      Color.FromArgb(unchecked((int)0xFFC10020)), // "C10020"
+      Color.FromArgb(unchecked((int)0xFFCEA262)), // "CEA262"
+      Color.FromArgb(unchecked((int)0xFF817066)), // "817066"
     };
 
     public ConnectionsDisplayConduit()
@@ -76,7 +76,7 @@ namespace ConnectionsUI
           if (index >= 0 && index < polyline.SegmentCount)
             pipe.DrawLine(polyline.SegmentAt(index), color, 6);
         }
-        else if (curve as Rhino.Geometry.PolyCurve is var polycurve && polycurve is not null)
+        else if (curve is Rhino.Geometry.PolyCurve polycurve)
         {
           var component = Utils.CurveFromPolyCurveComponentIndex(polycurve, identifier.ComponentIndex);
 
@@ -86,11 +86,11 @@ namespace ConnectionsUI
       }
       else
       {
-        if (rhinoObject.Geometry as Rhino.Geometry.Curve is var curve && curve is not null)
+        if (rhinoObject.Geometry is Rhino.Geometry.Curve curve)
         {
           pipe.DrawCurve(curve, color, 6);
         }
-        else if (rhinoObject.Geometry as Rhino.Geometry.Point is var point && point is not null)
+        else if (rhinoObject.Geometry is Rhino.Geometry.Point point)
         {
           /* The default point display style may be hard to notice
            * due to the color of the point being highlighted. For this
