@@ -174,8 +174,8 @@ namespace ConnectionsUI
     {
       for (int i = 0; i < connectionsCollection.Count; i++)
       {
-        var x = connectionsCollection[i];
-        if (x.ConnectionId == e.Connection.Id)
+        var item = connectionsCollection[i];
+        if (item.ConnectionId == e.Connection.Id)
         {
           connectionsCollection.RemoveAt(i);
           break;
@@ -208,9 +208,9 @@ namespace ConnectionsUI
 
       if (row != -1)
       {
-        var arg = connectionsCollection[row];
+        var item = connectionsCollection[row];
         var connections = new Connections(docSerialNumber);
-        var connection = connections.FromId(arg.ConnectionId);
+        var connection = connections.FromId(item.ConnectionId);
 
         if (connection is not null)
         {
@@ -231,10 +231,10 @@ namespace ConnectionsUI
 
       if (rowSelected)
       {
-        var arg = connectionsCollection[row];
+        var item = connectionsCollection[row];
         var connections = new Connections(docSerialNumber);
-        var connection = connections.FromId(arg.ConnectionId);
-        var panel = ConnectionPanels.GetPanelForType(arg.TypeId);
+        var connection = connections.FromId(item.ConnectionId);
+        var panel = ConnectionPanels.GetPanelForType(item.TypeId);
 
         if (panel is not null && connection is not null)
         {
