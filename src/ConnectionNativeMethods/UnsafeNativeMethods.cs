@@ -346,7 +346,7 @@ namespace ConnectionNativeMethods
       ConnectionChangedProc ConnectionChanged);
     #endregion
 
-    #region component index definition
+    #region locator type definition
     internal enum LocatorType : int
     {
       Unknown = 0, // The locator type is not set.

@@ -82,7 +82,7 @@ namespace ConnectionsUI.ConnectionsSDK
 
         public void Dispose()
         {
-            if (CanDelete & !Disposed)
+            if (CanDelete && !Disposed)
             {
                 ConnectionNativeMethods.UnsafeNativeMethods.DeleteConnection(CppPtr);
                 CppPtr = IntPtr.Zero;

@@ -34,9 +34,8 @@ namespace ConnectionsUI
       okBtn = new Button();
       cancelBtn = new Button();
 
-      var iconName = ResourceIds.ConnectionsWindowsSvg;
       Title = "Remove Connections";
-      Icon = Assets.Eto.Icons.TryGet(iconName, new Size(32, 32));
+      Icon = Assets.Eto.Icons.TryGet(ResourceIds.ConnectionsWindowsSvg, new Size(32, 32));
 
       this.doc = doc;
 
